@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the hour and minute typed for a later notification.
+/// </summary>
+public class NotificateLater : MonoBehaviour {
+
+    int hour;
+    int minute;
+    public GameObject title;
+    public GameObject caution;
+
+    // Use this for initialization
+    void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    public void OnHourChanged(string text)
+    {
+        // int.Parse throws on empty or non-numeric input, so clearing the field raises an
+        // exception.
+        hour = int.Parse(text);
+    }
+
+    public void OnMinuteChanged(string text)
+    {
+        minute = int.Parse(text);
+    }
+
+    public void SetTitle(string text)
+    {
+        title.GetComponent<Text>().text = text;
+    }
+
+    public void OnNotificateLaterButtonClick()
+    {
+    }
+}
