@@ -63,7 +63,7 @@ public static class Player
 			case "gps": Fix("MoveWithGPS", "{\"latitude\":\"" + w[1] + "\",\"longitude\":\"" + w[2] + "\"}"); break;
 			case "beacon": Fix("MoveWithBeacon", "{\"pixelX\":\"" + w[1] + "\",\"pixelY\":\"" + w[2] + "\",\"floor\":\"" + w[3] + "\"}"); break;
 			case "wait": Frames(n[0]); return;
-			case "show": foreach (GameObject g in Engine.All(true).Where(g => g.name == w[1]).ToList()) Show(g, ""); return;
+			case "show": foreach (GameObject g in Engine.All(true).Where(g => g.name == line.Substring(5).Trim()).ToList()) Show(g, ""); return;
 			default: System.Console.WriteLine("unknown command: " + line); return;
 		}
 		Frames(Settle);
