@@ -81,6 +81,7 @@ public class Information : MonoBehaviour {
 			List<Info> infos = new List<Info>();
 			Info info = new Info ();
 			info.title = "通信エラー: "+www.error;
+			info.map = mapNumber.ToString(); info.number = info.review1 = info.review2 = info.review3 = "0";
 			infos.Add (info);
 			GameObject.Find("balloon").GetComponents<Balloon>()[0].AddText (infos, mapNumber);
 			yield break;
