@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.iOS;
 
 /// <summary>
 /// Holds the hour and minute typed for a later notification.
@@ -39,5 +40,9 @@ public class NotificateLater : MonoBehaviour {
 
     public void OnNotificateLaterButtonClick()
     {
+        LocalNotification notification = new LocalNotification();
+        notification.fireDate = System.DateTime.Today.AddHours(hour).AddMinutes(minute);
+        notification.alertBody = title.GetComponent<Text>().text;
+        NotificationServices.ScheduleLocalNotification(notification);
     }
 }

@@ -146,4 +146,17 @@ public class ServerJobTests
 		title.GetComponent<PopupText>().AddText(new string('c', 29));
 		Assert.Equal(new string('c', 29), title.text);
 	}
+
+	[Fact]
+	public void NotifyLaterSchedulesTheSpotsTitleAtTheTypedTime()
+	{
+		using WebApplication server = Serve();
+		Map.Run("tap 375 662", "click NotificateLater 2");
+		Assert.Equal(new[] { "notificatelater(Clone)" }, Map.View);
+		Assert.Equal("写真部展示", Map.Text("Title"));
+		Map.Run("type Hour 18", "type Minute 45", "click NotificateLaterButton");
+		UnityEngine.iOS.LocalNotification scheduled = UnityEngine.iOS.NotificationServices.scheduledLocalNotifications.Last();
+		Assert.Equal(System.DateTime.Today.AddHours(18).AddMinutes(45), scheduled.fireDate);
+		Assert.Equal("写真部展示", scheduled.alertBody);
+	}
 }
