@@ -32,7 +32,11 @@ public static class Player
 	{
 		Load(args.Length > 0 ? args[0] : "Splash");
 		string line;
-		while ((line = System.Console.ReadLine()) != null) Run(line);
+		while ((line = System.Console.ReadLine()) != null)
+		{
+			try { Run(line); }
+			catch (System.Exception e) { System.Console.WriteLine("cannot run \"" + line + "\": " + e.Message); }
+		}
 	}
 
 	/// <summary>Loads the scene at the end of the next frame and runs settle seconds of frames.</summary>

@@ -90,7 +90,7 @@ public class ServerJobTests
 	}
 
 	[Fact]
-	public void ReviewPostsTheStarsAndMarksTheSpotReviewed()
+	public async System.Threading.Tasks.Task ReviewPostsTheStarsAndMarksTheSpotReviewed()
 	{
 		using WebApplication server = Serve();
 		Map.Run("tap 375 662", "click Review 2");
@@ -106,7 +106,7 @@ public class ServerJobTests
 
 		Map.Run("click Review 1");
 		Assert.Equal(new[] { "review(Clone)" }, Map.View);
-		server.StopAsync().Wait();
+		await server.StopAsync();
 		Map.Run("click OK");
 		Assert.Equal("再送(エラーが起きました)", Map.Text("OK"));
 		Assert.Equal("not_reviewed", PlayerPrefs.GetString("map1info1", "not_reviewed"));

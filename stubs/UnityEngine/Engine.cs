@@ -138,7 +138,7 @@ namespace UnityEngine
 					Component c = t.gameObject.components.FirstOrDefault(x => x.GetType().Name == parts[0]);
 					if (c == null) continue;
 					MethodInfo m = c.GetType().GetMethod(parts[1]);
-					Safely(() => m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value }));
+					m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
 					return;
 				}
 			};

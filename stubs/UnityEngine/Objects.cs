@@ -21,12 +21,8 @@ namespace UnityEngine
 			return copy;
 		}
 
-		/// <summary>A component goes at once; a game object at the end of the frame, or after t seconds.</summary>
-		public static void Destroy(Object obj, float t = 0)
-		{
-			if (obj is Component c) c.gameObject.components.Remove(c);
-			else Engine.destroying.Add((GameObject)obj, Time.time + t);
-		}
+		/// <summary>A game object goes at the end of the frame, or after t seconds.</summary>
+		public static void Destroy(Object obj, float t = 0) => Engine.destroying.Add((GameObject)obj, Time.time + t);
 	}
 
 	public class GameObject : Object
@@ -199,7 +195,7 @@ namespace UnityEngine
 			{
 				TextMesh tm = GetComponent<TextMesh>();
 				int longest = tm == null ? 0 : (tm.text ?? "").Split('\n').Max(l => l.Length);
-				return new Bounds { center = transform.position, size = new Vector3(longest * (tm?.characterSize ?? 0), 0, 0) };
+				return new Bounds { size = new Vector3(longest * (tm?.characterSize ?? 0), 0, 0) };
 			}
 		}
 	}

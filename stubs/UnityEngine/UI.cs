@@ -9,7 +9,8 @@ namespace UnityEngine.Events
 	{
 		readonly List<Action<object>> calls = new List<Action<object>>();
 		internal void Add(Action<object> call) => calls.Add(call);
-		protected void Send(object value) { foreach (var c in calls.ToArray()) c(value); }
+		/// <summary>Calls each listener; what one throws is printed, as the engine's console does.</summary>
+		protected void Send(object value) { foreach (var c in calls.ToArray()) Engine.Safely(() => c(value)); }
 	}
 
 	public class UnityEvent : UnityEventBase
@@ -20,7 +21,6 @@ namespace UnityEngine.Events
 
 	public class UnityEvent<T> : UnityEventBase
 	{
-		public void AddListener(Action<T> call) => Add(v => call((T)v));
 		public void Invoke(T value) => Send(value);
 	}
 }
