@@ -102,6 +102,8 @@ public class ServerJobTests
 		Assert.Equal("reviewed", PlayerPrefs.GetString("map1info2", "not_reviewed"));
 		Assert.Equal("評価済み(現在の評価数3)", Text(Entry(1), "Review"));
 		Assert.False(Entry(1).FindChild("Review").GetComponent<Button>().enabled);
+		Map.Run("click Review 2");
+		Assert.Equal(3, Map.View.Length);
 		Assert.Contains("\"review2\":\"3\"", new WWW("http://campusmap.example:8080/app/gakuin/map/information/1/").text);
 
 		Map.Run("click Review 1");
