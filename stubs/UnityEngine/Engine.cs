@@ -114,14 +114,14 @@ namespace UnityEngine
 
 		static void Remove(GameObject g)
 		{
-			foreach (GameObject o in All(false).Where(o => o == g || IsUnder(o, g)).ToList()) o.destroyed = true;
+			MarkDestroyed(g);
 			if (g.transform.parent == null) roots.Remove(g); else g.transform.parent.children.Remove(g.transform);
 		}
 
-		static bool IsUnder(GameObject o, GameObject g)
+		static void MarkDestroyed(GameObject g)
 		{
-			for (Transform t = o.transform.parent; t != null; t = t.parent) if (t.gameObject == g) return true;
-			return false;
+			g.destroyed = true;
+			foreach (Transform c in g.transform.children) MarkDestroyed(c.gameObject);
 		}
 
 		/// <summary>

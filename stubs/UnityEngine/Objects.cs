@@ -21,8 +21,8 @@ namespace UnityEngine
 			return copy;
 		}
 
-		/// <summary>A game object goes at the end of the frame, or after t seconds.</summary>
-		public static void Destroy(Object obj, float t = 0) => Engine.destroying.Add((GameObject)obj, Time.time + t);
+		/// <summary>A game object goes at the end of the frame, or after t seconds; the first call counts.</summary>
+		public static void Destroy(Object obj, float t = 0) => Engine.destroying.TryAdd((GameObject)obj, Time.time + t);
 	}
 
 	public class GameObject : Object
