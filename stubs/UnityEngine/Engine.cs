@@ -207,10 +207,16 @@ namespace UnityEngine
 	{
 		internal class Prefab : Object { public JsonElement node; }
 
+		static readonly Dictionary<string, Prefab> loaded = new Dictionary<string, Prefab>();
+		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
+		/// <summary>Each view is read once; later loads give the same prefab.</summary>
 		public static Object Load(string name)
 		{
+			if (loaded.TryGetValue(name, out Prefab prefab)) return prefab;
 			string path = Path.Combine(AppContext.BaseDirectory, "Resources", name + ".json");
-			return File.Exists(path) ? new Prefab { name = name, node = JsonDocument.Parse(File.ReadAllText(path)).RootElement } : null;
+			if (!File.Exists(path)) return null;
+			return loaded[name] = new Prefab { name = name, node = JsonDocument.Parse(File.ReadAllText(path)).RootElement };
 		}
 
 		/// <summary>
@@ -236,7 +242,8 @@ namespace UnityEngine
 					foreach (JsonElement child in p.Value.EnumerateArray()) Node(child, members).transform.SetParent(go.transform, false);
 				else if (p.Name != "name")
 				{
-					Type type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "UnityEngine" or "Assembly-CSharp").Select(a => a.GetTypes().FirstOrDefault(t => t.Name == p.Name)).First(t => t != null);
+					if (!types.TryGetValue(p.Name, out Type type))
+						types[p.Name] = type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "UnityEngine" or "Assembly-CSharp").Select(a => a.GetTypes().FirstOrDefault(t => t.Name == p.Name)).First(t => t != null);
 					Component c = go.components.FirstOrDefault(x => x.GetType() == type) ?? go.AddComponent(type);
 					members.AddRange(p.Value.EnumerateObject().Select(m => (c, m)));
 				}
