@@ -31,7 +31,7 @@ public static class FestivalServer
 			JsonNode spot = spots.FirstOrDefault(s => (string)s["map"] == form["map_number"] && (string)s["number"] == form["information_number"]);
 			string count = "review" + form["star"];
 			if (spot == null || spot[count] == null) return Results.NotFound();
-			lock (spots) spot[count] = (int.Parse((string)spot[count]) + 1).ToString();
+			spot[count] = (int.Parse((string)spot[count]) + 1).ToString();
 			return Results.Ok();
 		});
 		app.MapGet("/media/{file}", (string file) => Results.File(Path.Combine(folder, Path.GetFileName(file)), "image/png"));
