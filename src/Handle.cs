@@ -207,16 +207,16 @@ public class Handle : MonoBehaviour {
 					// A drag can end up to 50 past the soft bounds (up to ±250 in x, -400 and 150
 					// in z), so the camera is tweened back to ±200 in x and -350 to 100 in z.
 					if (cameraPosition.x < -200) {
-						transform.DOLocalMove (new Vector3 (-200, cameraPosition.y, cameraPosition.z), 0.2f).SetEase (Ease.OutCirc);
+						transform.DOLocalMove (new Vector3 (-200, cameraPosition.y, Mathf.Clamp (cameraPosition.z, -350, 100)), 0.2f).SetEase (Ease.OutCirc);
 					}
 					if (cameraPosition.x > 200) {
-						transform.DOLocalMove (new Vector3 (200, cameraPosition.y, cameraPosition.z), 0.2f).SetEase (Ease.OutCirc);
+						transform.DOLocalMove (new Vector3 (200, cameraPosition.y, Mathf.Clamp (cameraPosition.z, -350, 100)), 0.2f).SetEase (Ease.OutCirc);
 					}
 					if ( cameraPosition.z < -350) {
-						transform.DOLocalMove (new Vector3 (cameraPosition.x, cameraPosition.y, -350), 0.2f).SetEase (Ease.OutCirc);
+						transform.DOLocalMove (new Vector3 (Mathf.Clamp (cameraPosition.x, -200, 200), cameraPosition.y, -350), 0.2f).SetEase (Ease.OutCirc);
 					}
 					if ( cameraPosition.z>100) {
-						transform.DOLocalMove (new Vector3 (cameraPosition.x, cameraPosition.y, 100), 0.2f).SetEase (Ease.OutCirc);
+						transform.DOLocalMove (new Vector3 (Mathf.Clamp (cameraPosition.x, -200, 200), cameraPosition.y, 100), 0.2f).SetEase (Ease.OutCirc);
 					}
 					// Ending a drag clears any view the tap has already loaded into the balloon.
 					foreach (Transform childTransform in view.transform) {

@@ -34,9 +34,9 @@ public class PopupText : MonoBehaviour {
                 //もし枠えたなら
                 if (GetComponent<Renderer>().bounds.size.x > popupMaxX)
                 {
-                    // Substring(0, i) keeps the text up to, but not including, character i,
-                    // dropping part of the text, and then adds an ellipsis.
-                    tm.text = tm.text.Substring(0, i) + "…";
+                    // Substring(0, i + 1) keeps the text up to, but not including, character i
+                    // (the line break counts as one more), and then adds an ellipsis.
+                    tm.text = tm.text.Substring(0, i + 1) + "…";
                     break;
                 }
             }

@@ -23,14 +23,12 @@ public class NotificateLater : MonoBehaviour {
 
     public void OnHourChanged(string text)
     {
-        // int.Parse throws on empty or non-numeric input, so clearing the field raises an
-        // exception.
-        hour = int.Parse(text);
+        int.TryParse(text, out hour);
     }
 
     public void OnMinuteChanged(string text)
     {
-        minute = int.Parse(text);
+        int.TryParse(text, out minute);
     }
 
     public void SetTitle(string text)

@@ -143,7 +143,7 @@ public class ServerJobTests
 		var popup = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("popup"), Vector3.zero, Quaternion.identity);
 		TextMesh title = popup.transform.FindChild("title").GetComponent<TextMesh>();
 		title.GetComponent<PopupText>().AddText(new string('a', 30) + new string('b', 40));
-		Assert.Equal(new string('a', 30) + "\n" + new string('b', 29) + "…", title.text);
+		Assert.Equal(new string('a', 30) + "\n" + new string('b', 30) + "…", title.text);
 		title.text = "";
 		title.GetComponent<PopupText>().AddText(new string('c', 29));
 		Assert.Equal(new string('c', 29), title.text);
