@@ -74,7 +74,7 @@ namespace UnityEngine
 		public static float Atan(float f) => (float)Math.Atan(f);
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
-		public static float Clamp(float f, float min, float max) => Math.Min(Math.Max(f, min), max);
+		public static float Clamp(float f, float min, float max) => Math.Clamp(f, min, max);
 	}
 
 	public static class Random
