@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 17: the tween demo scenes, run on the engine stand-in and the tween replacement.</summary>
+/// <summary>The tween demo scenes, run on the engine stand-in and the tween replacement.</summary>
 [Collection("engine")]
 public class TweenDemoTests
 {

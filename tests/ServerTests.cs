@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>The jobs that reach the festival's server, with its stand-in serving on this machine.</summary>
 [Collection("engine")]
-public class ServerJobTests
+public class ServerTests
 {
 	static WebApplication Serve(params string[] prefs)
 	{
