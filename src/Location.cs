@@ -37,8 +37,8 @@ public class Location : MonoBehaviour {
     void MoveWithGPS(string latitudeAndLongitude)//nativeBuilder
     {
         //緯度と経度をパースする
-        float latitudeAndLongitude_latitude = float.Parse(JsonUtility.FromJson<LatitudeAndLongitude>(latitudeAndLongitude).latitude);
-        float latitudeAndLongitude_longitude = float.Parse(JsonUtility.FromJson<LatitudeAndLongitude>(latitudeAndLongitude).longitude);
+        float latitude = float.Parse(JsonUtility.FromJson<LatitudeAndLongitude>(latitudeAndLongitude).latitude);
+        float longitude = float.Parse(JsonUtility.FromJson<LatitudeAndLongitude>(latitudeAndLongitude).longitude);
 
         //地図の左下の緯度経度
         float gapLongitude = 0.24993114f;
@@ -46,10 +46,10 @@ public class Location : MonoBehaviour {
         float bottomLeftLatitude = 35.73177f;
 
         //緯度経度の差(これをメートルに変換する)
-        float deltaLongitude = (latitudeAndLongitude_longitude - bottomLeftLongitude) * 965328.06f;
+        float deltaLongitude = (longitude - bottomLeftLongitude) * 965328.06f;
         // The two factors differ because a degree of longitude and a degree of latitude span
         // different distances at this latitude.
-        float deltaLatitude = (latitudeAndLongitude_latitude - bottomLeftLatitude) * 1193738.5f;
+        float deltaLatitude = (latitude - bottomLeftLatitude) * 1193738.5f;
 
         //緯度経度N度だけ斜めにして計測してるから戻す計算をする
         float newDeltaLongitude = deltaLongitude * Mathf.Cos(gapLongitude) - deltaLatitude * Mathf.Sin(gapLongitude);

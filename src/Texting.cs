@@ -29,8 +29,8 @@ public class Texting : MonoBehaviour {
         }else
         {
             // Uses the same 1.5-per-floor height as the markers, without the factor of 9.
-            float? hoge = FloorButton.floor * 1.5f; 
-            if(hoge != null && building.transform.localPosition.y > hoge)
+            float? floorHeight = FloorButton.floor * 1.5f; 
+            if(floorHeight != null && building.transform.localPosition.y > floorHeight)
             {
                 GetComponent<Text>().enabled = false;
             }else
