@@ -27,8 +27,8 @@ public class Balloon : MonoBehaviour {
 	/// </summary>
 	public void NoInformation(int number)
 	{
-		GameObject a = Instantiate (Resources.Load ("noinformation"), Vector3.zero, Quaternion.identity) as GameObject;
-		a.transform.SetParent (view.transform, false);
+		GameObject noInformation = Instantiate (Resources.Load ("noinformation"), Vector3.zero, Quaternion.identity) as GameObject;
+		noInformation.transform.SetParent (view.transform, false);
 		AddSendButton (number);
 	}
 	public void AddText(List<Info> infos,int number)
@@ -48,10 +48,10 @@ public class Balloon : MonoBehaviour {
 		{
 			Destroy(child.gameObject);
 		}
-		GameObject a = Instantiate (Resources.Load ("rankingtitle"), Vector3.zero, Quaternion.identity) as GameObject;
-		a.transform.SetParent (view.transform, false);
-		a.transform.FindChild ("Title").gameObject.GetComponent<Text> ().text = "TOP5";
-		a.transform.FindChild ("Top5").gameObject.GetComponent<Text> ().text = "ジャンル: "+genre;
+		GameObject rankingTitle = Instantiate (Resources.Load ("rankingtitle"), Vector3.zero, Quaternion.identity) as GameObject;
+		rankingTitle.transform.SetParent (view.transform, false);
+		rankingTitle.transform.FindChild ("Title").gameObject.GetComponent<Text> ().text = "TOP5";
+		rankingTitle.transform.FindChild ("Top5").gameObject.GetComponent<Text> ().text = "ジャンル: "+genre;
 		AddContent (infos, false);
 	}
 	/// <summary>
@@ -64,17 +64,17 @@ public class Balloon : MonoBehaviour {
 		foreach (Info info in infos)
 		{
 			ranking++;
-			GameObject b = Instantiate (Resources.Load ("information"), Vector3.zero, Quaternion.identity) as GameObject;
-			b.transform.SetParent (view.transform, false);
+			GameObject information = Instantiate (Resources.Load ("information"), Vector3.zero, Quaternion.identity) as GameObject;
+			information.transform.SetParent (view.transform, false);
 			if(editable){
-				b.transform.FindChild ("Title").gameObject.GetComponent<Text> ().text = info.title;
+				information.transform.FindChild ("Title").gameObject.GetComponent<Text> ().text = info.title;
 			}else{
-				b.transform.FindChild ("Title").gameObject.GetComponent<Text> ().text = (ranking).ToString()+"位:"+info.title;
+				information.transform.FindChild ("Title").gameObject.GetComponent<Text> ().text = (ranking).ToString()+"位:"+info.title;
 			}
-			b.transform.FindChild ("Content").gameObject.GetComponent<Text> ().text = info.content;
+			information.transform.FindChild ("Content").gameObject.GetComponent<Text> ().text = info.content;
 			// Reviews are counts per star level: review1 is 1 star, review2 is 2, review3 is 3.
 			int numberOfReviews = int.Parse( info.review1 ) + int.Parse( info.review2 ) + int.Parse( info.review3 );
-			Transform review = b.transform.FindChild ("Review");
+			Transform review = information.transform.FindChild ("Review");
 			// The key is per map and spot, e.g. map "2" and number "7" give "map2info7". Any
 			// stored value other than the default counts as already rated.
 			if (PlayerPrefs.GetString ("map" + info.map + "info" + info.number, "not_reviewed") == "not_reviewed") {
@@ -111,14 +111,14 @@ public class Balloon : MonoBehaviour {
 				}
 			}
 			if (info.image != null) {
-				StartCoroutine (GetImage (b, "http://festival-guide.example" + info.image));
+				StartCoroutine (GetImage (information, "http://festival-guide.example" + info.image));
 			}
 			// The Edit button survives only in student mode with editable content.
 			if (PlayerPrefs.GetString ("gakuinsei", "no") == "no"||!editable) {
-					Destroy (b.transform.FindChild ("Edit").gameObject);
+					Destroy (information.transform.FindChild ("Edit").gameObject);
 				}
-				b.GetComponent<BalloonInformation>().mapNumber=int.Parse(info.map);
-				b.GetComponent<BalloonInformation>().infoNumber=int.Parse(info.number);
+				information.GetComponent<BalloonInformation>().mapNumber=int.Parse(info.map);
+				information.GetComponent<BalloonInformation>().infoNumber=int.Parse(info.number);
 		}
 	}
 	/// <summary>
@@ -145,9 +145,9 @@ public class Balloon : MonoBehaviour {
 	{
 		// The send button appears only in student mode.
 		if(PlayerPrefs.GetString("gakuinsei","no")=="yes"){
-			GameObject a = Instantiate (Resources.Load ("sendbutton"), Vector3.zero, Quaternion.identity) as GameObject;
-			a.transform.SetParent (view.transform, false);
-			a.GetComponent<SendButton> ().number = number;
+			GameObject sendButton = Instantiate (Resources.Load ("sendbutton"), Vector3.zero, Quaternion.identity) as GameObject;
+			sendButton.transform.SetParent (view.transform, false);
+			sendButton.GetComponent<SendButton> ().number = number;
 		}
 	}
 	IEnumerator GetImage(GameObject information,string url)
@@ -163,11 +163,11 @@ public class Balloon : MonoBehaviour {
 	public void AddGenre(List<RankingWithGenre> ranks)
 	{
 		foreach(RankingWithGenre rank in ranks){
-			GameObject b = Instantiate (Resources.Load ("ranking"), Vector3.zero, Quaternion.identity) as GameObject;
-			b.transform.SetParent (view.transform, false);
-			b.transform.FindChild ("Genre").gameObject.GetComponent<Text> ().text = rank.genre;
-			b.GetComponent<RankingButton> ().infos = rank.informations;
-			b.GetComponent<RankingButton> ().genre = rank.genre;
+			GameObject rankingButton = Instantiate (Resources.Load ("ranking"), Vector3.zero, Quaternion.identity) as GameObject;
+			rankingButton.transform.SetParent (view.transform, false);
+			rankingButton.transform.FindChild ("Genre").gameObject.GetComponent<Text> ().text = rank.genre;
+			rankingButton.GetComponent<RankingButton> ().infos = rank.informations;
+			rankingButton.GetComponent<RankingButton> ().genre = rank.genre;
 		}
 	}
 		
